@@ -140,6 +140,11 @@ namespace Synetra
             }
         }
 
+        private void Application_Deactivated(object sender, EventArgs e)
+        {
+            debounce.Start();
+        }
+
         [STAThread]
         public static void Main()
         {
@@ -225,6 +230,7 @@ namespace Synetra
             WindowHandler.winMain = new MainWindow();
             WindowHandler.winMain.tbInput.Focus();
             Database.ForceExists();
+            WindowHandler.winMain.Show();
             User.pdeviceid = Settings.Default.pdeviceid;
             User.BeginLogin(new WorkFinished(LoginFinished));
         }
@@ -326,15 +332,15 @@ namespace Synetra
             {
                 try
                 {
-                    // Path.GetExtension compares case-sensitively here, so ".HFCL" falls through
-                    // to the default branch.
-                    if (Path.GetExtension(item) == ".hfcl")
+                    // Extensions are compared in lower case, so ".HFCL" opens as a recipient list.
+                    string extension = Path.GetExtension(item).ToLowerInvariant();
+                    if (extension == ".hfcl")
                     {
                         WindowHandler.winSMS.OpenFile(item);
                         WindowHandler.winSMS.Show();
                         WindowHandler.winSMS.Activate();
                     }
-                    else if (Path.GetExtension(item) == ".hfsm")
+                    else if (extension == ".hfsm")
                     {
                         WindowHandler.winSMS.OpenMessageFile(item);
                         WindowHandler.winSMS.Show();

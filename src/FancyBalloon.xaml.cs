@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Synetra.Properties;
 
 namespace Synetra

@@ -126,7 +126,7 @@ namespace Synetra
                         (Application.Current as App).AppLogin();
                     }
                     else
-                        MessageBox.Show("failed to remove pair" + ((ReqLogin)req).Response.localmessage);
+                        MessageBox.Show("failed to remove pair" + ((ReqRemovePair)req).Response.localmessage);
                 }
                 else
                 {
@@ -209,7 +209,7 @@ namespace Synetra
                         }
                         else
                         {
-                            MessageBox.Show("failed to find pairs" + ((ReqLogin)req).Response.localmessage);
+                            MessageBox.Show("failed to find pairs" + ((ReqGetPair)req).Response.localmessage);
                             loggedin = false;
                         }
                     }
@@ -231,9 +231,9 @@ namespace Synetra
         }
 
         /// <summary>
-        /// Rebuilds the paired-phones menu. The last four items are fixed entries kept in place;
-        /// every item before them is a phone and is removed, then phones are inserted at the top in
-        /// list order.
+        /// Rebuilds the paired-phones menu. The last item ("No devices") is a fixed entry kept in
+        /// place; every item before it is a phone and is removed, then phones are inserted at the top
+        /// in list order.
         /// </summary>
         public void UpdateDeviceMenu()
         {
@@ -242,7 +242,7 @@ namespace Synetra
               delegate()
               {
                   int menucount = WindowHandler.winMain.miPaired.Items.Count;
-                  for (int i = 0; i < menucount - 4; i++)
+                  for (int i = 0; i < menucount - 1; i++)
                   {
                       WindowHandler.winMain.miPaired.Items.RemoveAt(0);
                   }

@@ -112,6 +112,7 @@ namespace Synetra
             // the window as it is.
             if (User.loggedin)
             {
+                this.Show();
                 this.MyNotifyIcon.CloseBalloon();
                 this.WindowState = System.Windows.WindowState.Normal;
                 // Setting Topmost on and then off raises the window above others without leaving
@@ -394,7 +395,11 @@ namespace Synetra
 
         private void Window_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-
+            // While the bar is hidden the tray icon is the way back to it.
+            if (!IsVisible)
+                MyNotifyIcon.Visibility = System.Windows.Visibility.Visible;
+            else if (WindowState == System.Windows.WindowState.Normal)
+                MyNotifyIcon.Visibility = System.Windows.Visibility.Hidden;
         }
 
         /// <summary>

@@ -478,7 +478,7 @@ namespace Synetra
                 // follows sets locallabel either way, so the last contact written decides each
                 // label's local name.
                 mycommand.CommandText = "INSERT OR IGNORE INTO numberlabel (label, locallabel) " +
-                    " VALUES (@label, @locallabel)";
+                    " VALUES (@label, @localLabel)";
                 mycommand.Parameters.Add(new SQLiteParameter("@label", CurrentContact.PhoneNumbers[i].Label));
                 mycommand.Parameters.Add(new SQLiteParameter("@localLabel", CurrentContact.PhoneNumbers[i].localLabel));
                 mycommand.ExecuteNonQuery();
@@ -498,7 +498,7 @@ namespace Synetra
                 mycommand.ExecuteNonQuery();
                 // E-mail labels follow the same insert-then-update order as number labels.
                 mycommand.CommandText = "INSERT OR IGNORE INTO emaillabel (label, locallabel) " +
-                    " VALUES (@label, @locallabel)";
+                    " VALUES (@label, @localLabel)";
                 mycommand.Parameters.Add(new SQLiteParameter("@label", CurrentContact.EmailAddresses[i].Label));
                 mycommand.Parameters.Add(new SQLiteParameter("@localLabel", CurrentContact.EmailAddresses[i].localLabel));
                 mycommand.ExecuteNonQuery();

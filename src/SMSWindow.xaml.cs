@@ -12,7 +12,7 @@ using System.Runtime.Remoting.Metadata.W3cXsd2001;
 using Microsoft.Win32;
 using System.IO;
 using System.Net.Mail;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Xceed.Wpf.Toolkit;
 using Synetra.Resources;
 namespace Synetra {

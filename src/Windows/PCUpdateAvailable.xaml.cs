@@ -1,7 +1,5 @@
 using System;
-using Synetra.SyncAsync;
 using Synetra.Properties;
-using Synetra.Models;
 using System.Windows;
 using System.Windows.Controls;
 
