@@ -111,9 +111,9 @@ namespace Synetra
 
         public void ShowProgress()
         {
-            // lastProgressWindow is set only when a dial, clipboard, camera-roll, SMS, e-mail or
-            // sync request starts. Contact add, update and delete windows are never stored here.
-            if (lastProgressWindow.Visibility == Visibility.Visible)
+            // lastProgressWindow holds the window of the last phone request that started; pairing
+            // shows none, so there may be no window yet.
+            if (lastProgressWindow != null && lastProgressWindow.Visibility == Visibility.Visible)
                 WindowHandler.winMain.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
                 {
                     // Turning Topmost on and straight off raises the window above the others
@@ -584,6 +584,7 @@ namespace Synetra
             dr.cbStatus = pw.UpdateStatus;
             if (dr.BeginSend())
             {
+                lastProgressWindow = pw;
                 pw.Show();
             }
             else
@@ -602,6 +603,7 @@ namespace Synetra
             dr.cbStatus = pw.UpdateStatus;
             if (dr.BeginSend())
             {
+                lastProgressWindow = pw;
                 pw.Show();
             }
             else
@@ -620,6 +622,7 @@ namespace Synetra
             dr.cbStatus = pw.UpdateStatus;
             if (dr.BeginSend())
             {
+                lastProgressWindow = pw;
                 pw.Show();
             }
             else

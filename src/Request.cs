@@ -344,8 +344,10 @@ namespace Synetra
                                     image = System.Convert.FromBase64String(reader.Value);
                                     BitmapImage TempImage = new BitmapImage();
                                     TempImage.BeginInit();
+                                    TempImage.CacheOption = BitmapCacheOption.OnLoad;
                                     TempImage.StreamSource = new MemoryStream(image);
                                     TempImage.EndInit();
+                                    TempImage.Freeze();
                                     mdmsg.Image = TempImage;
                                 }
                             }

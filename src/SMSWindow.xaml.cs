@@ -166,7 +166,7 @@ namespace Synetra {
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e) {
 
 
-            if (e.Key == Key.A && ((Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Control)) {
+            if (e.Key == Key.A && ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)) {
                 AddRecipient();
             }
             if (e.Key == Key.Escape) {
@@ -384,7 +384,7 @@ namespace Synetra {
                     copiedText = copiedText + recipient.Number + "\n";
                 }
             
-                using (StreamWriter outputFile = new StreamWriter(dlg.FileName)) {
+                using (StreamWriter outputFile = new StreamWriter(dlg.FileName, false, Encoding.UTF8)) {
                         outputFile.Write(copiedText);
                 }
 
@@ -450,7 +450,7 @@ namespace Synetra {
             bool? result = dlg.ShowDialog();
             // Process save file dialog box results
             if (result == true) {
-                using (StreamWriter outputFile = new StreamWriter(dlg.FileName)) {
+                using (StreamWriter outputFile = new StreamWriter(dlg.FileName, false, Encoding.UTF8)) {
                     outputFile.Write(tbSMS.Text);
                 }
             }

@@ -102,11 +102,38 @@ namespace Synetra.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Invalid phone..
+        /// </summary>
+        public static string InvalidDevice {
+            get {
+                return ResourceManager.GetString("InvalidDevice", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Invalid account..
         /// </summary>
         public static string InvalidAccount {
             get {
                 return ResourceManager.GetString("InvalidAccount", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid phone token..
+        /// </summary>
+        public static string InvalidDeviceToken {
+            get {
+                return ResourceManager.GetString("InvalidDeviceToken", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid IP address..
+        /// </summary>
+        public static string InvalidIP {
+            get {
+                return ResourceManager.GetString("InvalidIP", resourceCulture);
             }
         }
         

@@ -13,7 +13,7 @@ static class Phone
     public static string ImagesDir;
     static List<XElement> Contacts;
     static string ClipboardText = "Text on the phone's clipboard";
-    static string ClipboardImage;
+    public static string ClipboardImage;
 
     public static void Load(string file)
     {

@@ -86,6 +86,8 @@ Phone.ImagesDir = Path.GetFullPath(cfg.GetValue("images-dir", Path.Combine(Path.
 string mailDir = Path.GetFullPath(cfg.GetValue("mail-dir", Path.Combine(Path.GetTempPath(), "stand-in", "mails")));
 int smtpPort = cfg.GetValue("smtp-port", 2525);
 Phone.Load(Path.Combine(AppContext.BaseDirectory, "contacts.xml"));
+if (cfg["clipboard-image"] is string clipboardImage)
+    Phone.ClipboardImage = Convert.ToBase64String(File.ReadAllBytes(clipboardImage));
 Phone.Listen(cfg.GetValue("phone-port", 36888));
 MailFolder.Start(smtpPort, mailDir);
 Console.WriteLine($"Phone: {PhoneName} ({Backend.PhoneId}) at {phoneIp}, Wi-Fi {wifi == 1}, saves images to {Phone.ImagesDir}");

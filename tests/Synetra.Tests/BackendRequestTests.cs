@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Synetra;
 using Xunit;
 
@@ -71,15 +72,19 @@ namespace Synetra.Tests
         }
 
         [Fact]
-        public void Fail_code_becomes_its_message_and_an_unknown_one_the_first()
+        public void Every_fail_code_becomes_its_message_and_an_unknown_one_the_first()
         {
-            Response known = new Response { beFailCode = 6 };
-            Response unknown = new Response { beFailCode = 99 };
-            Protected.Call(typeof(Request), new ReqLogin(), "translateMessage", known);
-            Protected.Call(typeof(Request), new ReqLogin(), "translateMessage", unknown);
+            string[] names = (string[])typeof(Request).GetField("beResponseStrings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            for (int code = 0; code < names.Length; code++)
+            {
+                Response known = new Response { beFailCode = code };
+                Protected.Call(typeof(Request), new ReqLogin(), "translateMessage", known);
 
-            Assert.Equal(Synetra.Resources.BEFailCodeStrings.ResourceManager.GetString("DeviceNotFound"), known.localmessage);
-            Assert.False(string.IsNullOrEmpty(known.localmessage));
+                Assert.False(string.IsNullOrEmpty(known.localmessage), names[code]);
+                Assert.Equal(Synetra.Resources.BEFailCodeStrings.ResourceManager.GetString(names[code]), known.localmessage);
+            }
+            Response unknown = new Response { beFailCode = 99 };
+            Protected.Call(typeof(Request), new ReqLogin(), "translateMessage", unknown);
             Assert.Equal(Synetra.Resources.BEFailCodeStrings.ResourceManager.GetString("Unknown"), unknown.localmessage);
         }
 
