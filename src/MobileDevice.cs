@@ -474,6 +474,7 @@ namespace Synetra
                 mycommand.Parameters.Add(new SQLiteParameter("@label", CurrentContact.PhoneNumbers[i].Label));
                 mycommand.Parameters.Add(new SQLiteParameter("@localLabel", CurrentContact.PhoneNumbers[i].localLabel));
                 mycommand.ExecuteNonQuery();
+                mycommand.Parameters.Clear();
                 // The label row is created only if the insert is not ignored. The update that
                 // follows sets locallabel either way, so the last contact written decides each
                 // label's local name.
@@ -482,10 +483,12 @@ namespace Synetra
                 mycommand.Parameters.Add(new SQLiteParameter("@label", CurrentContact.PhoneNumbers[i].Label));
                 mycommand.Parameters.Add(new SQLiteParameter("@localLabel", CurrentContact.PhoneNumbers[i].localLabel));
                 mycommand.ExecuteNonQuery();
+                mycommand.Parameters.Clear();
                 mycommand.CommandText = "update numberlabel set locallabel=@localLabel where label=@label";
                 mycommand.Parameters.Add(new SQLiteParameter("@label", CurrentContact.PhoneNumbers[i].Label));
                 mycommand.Parameters.Add(new SQLiteParameter("@localLabel", CurrentContact.PhoneNumbers[i].localLabel));
                 mycommand.ExecuteNonQuery();
+                mycommand.Parameters.Clear();
             }
             for (int i = 0; i < CurrentContact.EmailAddresses.Count; i++)
             {
@@ -496,16 +499,19 @@ namespace Synetra
                 mycommand.Parameters.Add(new SQLiteParameter("@label", CurrentContact.EmailAddresses[i].Label));
                 mycommand.Parameters.Add(new SQLiteParameter("@localLabel", CurrentContact.EmailAddresses[i].localLabel));
                 mycommand.ExecuteNonQuery();
+                mycommand.Parameters.Clear();
                 // E-mail labels follow the same insert-then-update order as number labels.
                 mycommand.CommandText = "INSERT OR IGNORE INTO emaillabel (label, locallabel) " +
                     " VALUES (@label, @localLabel)";
                 mycommand.Parameters.Add(new SQLiteParameter("@label", CurrentContact.EmailAddresses[i].Label));
                 mycommand.Parameters.Add(new SQLiteParameter("@localLabel", CurrentContact.EmailAddresses[i].localLabel));
                 mycommand.ExecuteNonQuery();
+                mycommand.Parameters.Clear();
                 mycommand.CommandText = "update emaillabel set locallabel=@localLabel where label=@label";
                 mycommand.Parameters.Add(new SQLiteParameter("@label", CurrentContact.EmailAddresses[i].Label));
                 mycommand.Parameters.Add(new SQLiteParameter("@localLabel", CurrentContact.EmailAddresses[i].localLabel));
                 mycommand.ExecuteNonQuery();
+                mycommand.Parameters.Clear();
             }
 
         }

@@ -138,8 +138,14 @@ namespace Synetra
                     resp = this.processResponse(_3gRes.data);
                     Finished = true;
                     parent.Busy = false;
+                    return;
                 }
+                ThreadException = new Exception(_3gRes.localmessage);
             }
+            else
+                ThreadException = req.ThreadException;
+            // A failed relay ends the request too, so the sending thread stops waiting for it.
+            Finished = true;
         }
 
         /// <summary>
@@ -263,6 +269,7 @@ namespace Synetra
             
             this.parent.Busy = true;
             this.parent.currentRequest = this;
+            Cancelled = false;
             ThreadStart Starter = new ThreadStart(Send);
             Thread SendThread = new Thread(Starter);
             SendThread.Start();
@@ -603,9 +610,15 @@ namespace Synetra
                 
             }
             UpdateStatus(Properties.Resources.DeviceConnected, 50);
-            SendData();
-            Thread.Sleep(150);
-            TcpLink.Close();
+            try
+            {
+                SendData();
+                Thread.Sleep(150);
+            }
+            finally
+            {
+                TcpLink.Close();
+            }
         }
         /// <summary>
         /// Sending thread!
@@ -616,9 +629,6 @@ namespace Synetra
             {
                 SendDeviceRequest(); //let phone know something is happening
                 Request = new ReqPushNotification();
-
-                
-                Cancelled = false;
 
                 ForceDeviceExists();
                 if (Cancelled)

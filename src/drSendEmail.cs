@@ -93,14 +93,14 @@ namespace Synetra
                 e.WriteEndElement();
             }
 
-            foreach (cSMSRecipient recipient in Cc)
+            foreach (cSMSRecipient recipient in Cc ?? new List<cSMSRecipient>())
             {
                 e.WriteStartElement("Cc");
                 e.WriteString(recipient.Number);
                 e.WriteEndElement();
             }
 
-            foreach (cSMSRecipient recipient in Bcc)
+            foreach (cSMSRecipient recipient in Bcc ?? new List<cSMSRecipient>())
             {
                 e.WriteStartElement("Bcc");
                 e.WriteString(recipient.Number);

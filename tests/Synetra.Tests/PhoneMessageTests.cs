@@ -59,6 +59,26 @@ namespace Synetra.Tests
             };
 
             Assert.Equal(Head + "<MDMessage MessageType=\"ReqEmail\" ID=\"1234\"><EmailAddress>a@example.com</EmailAddress><Cc>c@example.com</Cc><Bcc>b@example.com</Bcc><Subject>Hello</Subject><Message>Text</Message></MDMessage>", Protected.Xml(email));
+
+            email.Cc = null;
+            email.Bcc = null;
+            Assert.Equal(Head + "<MDMessage MessageType=\"ReqEmail\" ID=\"1234\"><EmailAddress>a@example.com</EmailAddress><Subject>Hello</Subject><Message>Text</Message></MDMessage>", Protected.Xml(email));
+        }
+
+        [Fact]
+        public void Failed_relay_ends_the_request_with_its_reason()
+        {
+            drDial unreachable = new drDial(null) { DialNumber = "1" };
+            drDial refused = new drDial(null) { DialNumber = "1" };
+
+            Protected.Call(typeof(DeviceRequest), unreachable, "Req3GFinished", new ReqDeviceReq3G { ThreadException = new Exception("offline") });
+            Protected.Call(typeof(DeviceRequest), refused, "Req3GFinished", new ReqDeviceReq3G { Success = true, Response = new ResDeviceReq3G { success = 0, localmessage = "Device not found" } });
+
+            Assert.True(unreachable.Finished);
+            Assert.Equal("offline", unreachable.ThreadException.Message);
+            Assert.True(refused.Finished);
+            Assert.False(refused.Success);
+            Assert.Equal("Device not found", refused.ThreadException.Message);
         }
 
         [Fact]
