@@ -388,10 +388,10 @@ namespace Synetra
                     k.SetValue("", Unique);
                 }
                 k = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Classes\HappyFingers\Shell\Open\Command");
-                // %1 is quoted so paths with spaces arrive as one argument.
-                k.SetValue("", appLocation + " \"%1\"");
-                k = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Classes\HappyFingers");
-                k.SetValue("DefaultIcon", appLocation);
+                // The program's path and %1 are quoted so paths with spaces stay one argument each.
+                k.SetValue("", "\"" + appLocation + "\" \"%1\"");
+                k = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Classes\HappyFingers\DefaultIcon");
+                k.SetValue("", appLocation);
             }
             catch (Exception)
             {

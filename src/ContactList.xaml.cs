@@ -50,9 +50,11 @@ namespace Synetra
 		}
 		public void SaveOrder()
 		{
-			// Stores the live SortDescriptionCollection of the grid, so LoadOrder later reads back
-			// whatever sort is current.
-			Synetra.Properties.Settings.Default.sortcollect = dgContacts.Items.SortDescriptions;
+			// Stores a copy of the grid's sort, so the Clear in LoadOrder cannot empty the saved one.
+			SortDescriptionCollection sortcollect = new SortDescriptionCollection();
+			foreach (SortDescription sort in dgContacts.Items.SortDescriptions)
+				sortcollect.Add(sort);
+			Synetra.Properties.Settings.Default.sortcollect = sortcollect;
 			Synetra.Properties.Settings.Default.Save();
 		}
 		public void ContactSearch(string searchterm)
@@ -169,8 +171,8 @@ namespace Synetra
 			else
 			{
 				//put it below
-				MaxHeight = SystemParameters.WorkArea.Height - Top;
 				Top = WindowHandler.winMain.Top + 5 + WindowHandler.winMain.ActualHeight;
+				MaxHeight = SystemParameters.WorkArea.Height - Top;
 
 			}
 
@@ -621,9 +623,10 @@ namespace Synetra
 
 		public void EditSelected()
 		{
-			// With no selection, dr is null and the indexer throws.
+			// With no selection there is nothing to edit.
 			DataRowView dr = (DataRowView)dgContacts.SelectedItem;
-			
+			if (dr == null)
+				return;
 			Synetra.Windows.EditContact dlg = new Synetra.Windows.EditContact(Convert.ToString(dr["contactid"]));
 
 			dlg.Show();

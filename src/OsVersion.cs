@@ -12,8 +12,8 @@ namespace Synetra
         /// <returns>The system architecture: 32 for 32 bit or 64 for 64 bit</returns>
         private static int getOSArchitecture()
         {
-            // Any non-empty PROCESSOR_ARCHITEW6432 counts as 64-bit. Unset or empty gives 32.
-            bool is64 = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432"));
+            // Asks Windows itself, so a 64-bit process on 64-bit Windows counts as well as a 32-bit one.
+            bool is64 = Environment.Is64BitOperatingSystem;
             if (is64)
             {
                 return 64;
@@ -58,7 +58,7 @@ namespace Synetra
                         verName = "95";
                         break;
                     case 10:
-                        if (VS.Revision.ToString() == "2222A")
+                        if (VS.Build == 2222)
                             verName = "98SE";
                         else
                             verName = "98";
@@ -87,11 +87,15 @@ namespace Synetra
                             verName = "XP"; ;
                         break;
                     case 6:
-                        // Minor 0 is Vista, and every other 6.x minor is reported as 7.
+                        // Minor 0 is Vista, 1 is 7, 2 is 8 and 3 is 8.1.
                         if (VS.Minor == 0)
                             verName = "Vista";
-                        else
+                        else if (VS.Minor == 1)
                             verName = "7";
+                        else if (VS.Minor == 2)
+                            verName = "8";
+                        else
+                            verName = "8.1";
                         break;
                     // Unlisted majors fall through with no name.
                     default:

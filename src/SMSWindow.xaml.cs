@@ -294,16 +294,18 @@ namespace Synetra {
                     encoding = Encoding.UTF8;
                 //Try Unicode
                 else if ((chunk[0] == 0xFE) && (chunk[1] == 0xFF))
+                    encoding = Encoding.BigEndianUnicode;
+                else if ((chunk[0] == 0xFF) && (chunk[1] == 0xFE))
                     encoding = Encoding.Unicode;
                 else if ((chunk[0] == 0) && (chunk[1] == 0) && (chunk[2] == 0xFE) && (chunk[3] == 0xFF))
-                    encoding = Encoding.UTF32;
+                    encoding = new UTF32Encoding(true, true);
                 else if ((chunk[0] == 0x2b) && (chunk[1] == 0x2f) && (chunk[2] == 0x76))
                     encoding = Encoding.UTF7;
                 else
                     encoding = Encoding.Default;
-                // StreamReader detects a byte order mark on its own, so the decoded text excludes
-                // it.
-                using (StreamReader sr = new StreamReader(stream)) {
+                // The window is decoded with the guessed encoding. StreamReader detects a byte order
+                // mark on its own, so the decoded text excludes it.
+                using (StreamReader sr = new StreamReader(stream, encoding)) {
                     sr.Read(buffer, 0, buffer.Length);
                 }
 
@@ -329,7 +331,7 @@ namespace Synetra {
             // Only the first 200 bytes are checked before the whole file is read.
             if (IsText(out encoding, file, 200)) {
                 try {
-                    using (StreamReader sr = new StreamReader(file)) {
+                    using (StreamReader sr = new StreamReader(file, encoding)) {
                         String line;
                         // ReadLine already strips line ends, so within a line only commas separate
                         // numbers.
@@ -346,7 +348,7 @@ namespace Synetra {
                         }
                     }
                 } catch (Exception ex) {
-                    Console.WriteLine("Error: " + ex.Message);
+                    System.Windows.MessageBox.Show("Error: " + ex.Message);
                 }
             } else {
                 System.Windows.MessageBox.Show(SMSWindowStrings.PlainTextOnly);
@@ -415,7 +417,7 @@ namespace Synetra {
 
             if (IsText(out encoding, file, 200)) {
                 try {
-                    using (StreamReader sr = new StreamReader(file)) {
+                    using (StreamReader sr = new StreamReader(file, encoding)) {
                         // Loading replaces the message rather than appending to it.
                         tbSMS.Clear();
                         String line;
@@ -429,7 +431,7 @@ namespace Synetra {
                         }
                     }
                 } catch (Exception ex) {
-                    Console.WriteLine("Error: " + ex.Message);
+                    System.Windows.MessageBox.Show("Error: " + ex.Message);
                 }
             } else {
                 System.Windows.MessageBox.Show(SMSWindowStrings.PlainTextMsg);

@@ -27,6 +27,15 @@ namespace Synetra.Tests
         }
 
         [Fact]
+        public void Login_names_a_64_bit_system_from_a_64_bit_process()
+        {
+            Type os = typeof(Request).Assembly.GetType("Synetra.OSVersion");
+
+            Assert.True(Environment.Is64BitProcess);
+            Assert.Equal(64, os.GetMethod("getOSArchitecture", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+        }
+
+        [Fact]
         public void Relay_escapes_data_longer_than_one_chunk_whole()
         {
             string data = "<MDMessage MessageType=\"ReqSMS\"><Message>" + new string('x', 1990) + " & more é</Message></MDMessage>";
