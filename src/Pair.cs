@@ -189,6 +189,7 @@ namespace Synetra
                 return false;
             }
 
+            Cancelled = false;
             ThreadStart start = new ThreadStart(Send);
             Thread thread = new Thread(start);
             thread.Start();
@@ -243,8 +244,6 @@ namespace Synetra
         {
             try
             {
-                Cancelled = false;
-
                 ServicePointManager.DefaultConnectionLimit = 25;
 
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(Address);
@@ -289,9 +288,9 @@ namespace Synetra
                             processResponse(jsonResponse);
                             translateMessage(processResponse(jsonResponse));
                         }
-                        catch
+                        catch (Exception e)
                         {
-                            throw new Exception(Properties.Resources.InvalidResponseWeb);
+                            throw new Exception(Properties.Resources.InvalidResponseWeb, e);
                         }
                     }
                 }
@@ -339,7 +338,7 @@ namespace Synetra
             if (version == null)
                 throw new Exception("No Version Set");
 
-            if (version == null)
+            if (devicename == null)
                 throw new Exception("No DeviceName set");
 
         }
@@ -542,7 +541,7 @@ namespace Synetra
             string paramStr = string.Format("frompdeviceid={0}&topdeviceid={1}&message={2}&action={3}",
                 frompdeviceid,
                 topdeviceid,
-                message,
+                Uri.EscapeDataString(message),
                 action);
 
             return paramStr;

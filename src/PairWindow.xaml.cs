@@ -48,10 +48,12 @@ namespace Synetra
 
         public void GetMobileDeviceFinished(Request req)
         {
-            // A cancelled request does nothing, not even navigate back; Cancel is expected to be
-            // followed by its own navigation.
+            // A cancelled lookup returns to the page saved in Pair.
             if (req.Cancelled)
+            {
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => WindowHandler.winPair.windowpage.NavigationService.Navigate(source)));
                 return;
+            }
             if (req.Success)
             {
                 ResMobileDevice Response = ((ReqMobileDevice)req).Response;
@@ -164,13 +166,26 @@ namespace Synetra
                     ));
                 }
             }
+            else
+            {
+                // The lookup itself failed, e.g. no network: back to the page saved in Pair, saying why.
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.ContextIdle,
+                new Action(
+                delegate()
+                {
+                    WindowHandler.winPair.windowpage.NavigationService.Navigate(source);
+                    MessageBox.Show(String.Format(Synetra.Resources.PairWindowStrings.UnableToPair, req.ThreadException.Message), Synetra.Resources.PairWindowStrings.UnableToPairTitle);
+                }
+                ));
+            }
         }
 
         /// <summary>
-        /// Only cancels when the device has a request in flight; otherwise nothing happens.
+        /// Cancels the phone lookup started in Pair, and the device's request when one is in flight.
         /// </summary>
         public void Cancel()
         {
+            currentRequest.Cancel();
             if (User.device.Busy)
             {
                 User.device.currentRequest.Cancel();

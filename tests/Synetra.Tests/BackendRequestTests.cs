@@ -36,6 +36,14 @@ namespace Synetra.Tests
         }
 
         [Fact]
+        public void Push_escapes_its_message()
+        {
+            ReqPushNotification push = new ReqPushNotification { frompdeviceid = "pc-1", topdeviceid = "phone-9", message = "Text Tom & Jerry = 2", action = "Send" };
+
+            Assert.Equal("frompdeviceid=pc-1&topdeviceid=phone-9&message=Text%20Tom%20%26%20Jerry%20%3D%202&action=Send", Protected.Call(push, "GetParamString"));
+        }
+
+        [Fact]
         public void Relay_escapes_data_longer_than_one_chunk_whole()
         {
             string data = "<MDMessage MessageType=\"ReqSMS\"><Message>" + new string('x', 1990) + " & more é</Message></MDMessage>";
