@@ -45,7 +45,7 @@ namespace Synetra
         public MobileDevice parent;
         public StatusChanged cbStatus;
         public DeviceRequestFinished RFinished;
-        private ReqPushNotification Request;
+        private ReqPushNotification PushRequest;
         public bool RelaySent;
         protected abstract MemoryStream GetXML();
         protected abstract PushNotification GetPushNotification();
@@ -63,12 +63,12 @@ namespace Synetra
         /// <returns></returns>
         private bool SendPushNotification(PushNotification push)
         {
-            Request.frompdeviceid = parent.User.pdeviceid;
-            Request.topdeviceid = parent.pdeviceid;
-            Request.message = push.m_Message;
-            Request.action = push.m_Action;
-            Request.RFinished = PushNotificationFinished;
-            Request.BeginSend();
+            PushRequest.frompdeviceid = parent.User.pdeviceid;
+            PushRequest.topdeviceid = parent.pdeviceid;
+            PushRequest.message = push.m_Message;
+            PushRequest.action = push.m_Action;
+            PushRequest.RFinished = PushNotificationFinished;
+            PushRequest.BeginSend();
             return true;
         }
 
@@ -628,7 +628,7 @@ namespace Synetra
             try
             {
                 SendDeviceRequest(); //let phone know something is happening
-                Request = new ReqPushNotification();
+                PushRequest = new ReqPushNotification();
 
                 ForceDeviceExists();
                 if (Cancelled)
@@ -689,7 +689,7 @@ namespace Synetra
             
                       
             int Remaining;
-            int SendSize;
+            int ReadSize;
             int BytesRead;
             for (int i = 0; i < Send.Length; i++)
             {
@@ -722,10 +722,10 @@ namespace Synetra
                 if (Cancelled)
                     return;
                 if (Remaining < Read.Length)
-                    SendSize = Remaining;
+                    ReadSize = Remaining;
                 else
-                    SendSize = Read.Length;
-                BytesRead = myNetworkStream.Read(Read, 0, SendSize);
+                    ReadSize = Read.Length;
+                BytesRead = myNetworkStream.Read(Read, 0, ReadSize);
                 if (BytesRead <= 0)
                     throw new IOException(Properties.Resources.InvalidDeviceResponse);
                 Received.Write(Read, 0, BytesRead);
@@ -771,11 +771,11 @@ namespace Synetra
 
         protected override MemoryStream GetXML()
         {
-            XmlWriterSettings skt = new XmlWriterSettings();
-            skt.Indent = false;
-            skt.Encoding = new UTF8Encoding(false);
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Indent = false;
+            settings.Encoding = new UTF8Encoding(false);
             MemoryStream MemStr = new MemoryStream();
-            XmlWriter writer = XmlWriter.Create(MemStr, skt);
+            XmlWriter writer = XmlWriter.Create(MemStr, settings);
             writer.WriteStartDocument();
             writer.WriteStartElement("MDMessage");//open MDMessage
             writer.WriteStartAttribute("MessageType");
@@ -823,11 +823,11 @@ namespace Synetra
 
         protected override MemoryStream GetXML()
         {
-            XmlWriterSettings skt = new XmlWriterSettings();
-            skt.Indent = false;
-            skt.Encoding = new UTF8Encoding(false);
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Indent = false;
+            settings.Encoding = new UTF8Encoding(false);
             MemoryStream MemStr = new MemoryStream();
-            XmlWriter writer = XmlWriter.Create(MemStr, skt);
+            XmlWriter writer = XmlWriter.Create(MemStr, settings);
             writer.WriteStartDocument();
             writer.WriteStartElement("MDMessage");//open MDMessage
             writer.WriteStartAttribute("MessageType");
@@ -873,11 +873,11 @@ namespace Synetra
 
         protected override MemoryStream GetXML()
         {
-            XmlWriterSettings skt = new XmlWriterSettings();
-            skt.Indent = false;
-            skt.Encoding = new UTF8Encoding(false);
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Indent = false;
+            settings.Encoding = new UTF8Encoding(false);
             MemoryStream MemStr = new MemoryStream();
-            XmlWriter writer = XmlWriter.Create(MemStr, skt);
+            XmlWriter writer = XmlWriter.Create(MemStr, settings);
             writer.WriteStartDocument();
             writer.WriteStartElement("MDMessage");//open MDMessage
             writer.WriteStartAttribute("MessageType");

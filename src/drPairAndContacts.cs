@@ -39,21 +39,21 @@ namespace Synetra
             settings.Encoding = new System.Text.UTF8Encoding(false);
 
             MemoryStream eStream = new MemoryStream();
-            System.Xml.XmlWriter e = System.Xml.XmlWriter.Create(eStream, settings);
+            System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(eStream, settings);
 
-            e.WriteStartDocument();
-            e.WriteStartElement("MDMessage");
-            e.WriteStartAttribute("MessageType");
-            e.WriteString("ReqContactList");
-            e.WriteEndAttribute();
-            e.WriteStartAttribute("ID");
-            e.WriteString("1234");
-            e.WriteEndAttribute();
+            writer.WriteStartDocument();
+            writer.WriteStartElement("MDMessage");
+            writer.WriteStartAttribute("MessageType");
+            writer.WriteString("ReqContactList");
+            writer.WriteEndAttribute();
+            writer.WriteStartAttribute("ID");
+            writer.WriteString("1234");
+            writer.WriteEndAttribute();
 
-            e.WriteEndElement();
-            e.WriteEndDocument();
+            writer.WriteEndElement();
+            writer.WriteEndDocument();
             // Flush moves buffered output into eStream, which is returned positioned at its end.
-            e.Flush();
+            writer.Flush();
 
             return eStream;
         }
@@ -98,33 +98,33 @@ namespace Synetra
             settings.Encoding = new System.Text.UTF8Encoding(false);
 
             MemoryStream eStream = new MemoryStream();
-            System.Xml.XmlWriter e = System.Xml.XmlWriter.Create(eStream, settings);
+            System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(eStream, settings);
 
-            e.WriteStartDocument();
-            e.WriteStartElement("MDMessage");
-            e.WriteStartAttribute("MessageType");
-            e.WriteString("ReqPair");
-            e.WriteEndAttribute();
-            e.WriteStartAttribute("ID");
-            e.WriteString("1234");
-            e.WriteEndAttribute();
+            writer.WriteStartDocument();
+            writer.WriteStartElement("MDMessage");
+            writer.WriteStartAttribute("MessageType");
+            writer.WriteString("ReqPair");
+            writer.WriteEndAttribute();
+            writer.WriteStartAttribute("ID");
+            writer.WriteString("1234");
+            writer.WriteEndAttribute();
 
-            e.WriteStartElement("FromPDeviceID");
-            e.WriteString( FromPDeviceID );
-            e.WriteEndElement();
-            e.WriteStartElement("ToPDeviceID");
-            e.WriteString( ToPDeviceID );
-            e.WriteEndElement();
-            e.WriteStartElement("Passkey");
-            e.WriteString( Passkey );
-            e.WriteEndElement();
-            e.WriteStartElement("FromName");
-            e.WriteString( FromName );
-            e.WriteEndElement();
+            writer.WriteStartElement("FromPDeviceID");
+            writer.WriteString( FromPDeviceID );
+            writer.WriteEndElement();
+            writer.WriteStartElement("ToPDeviceID");
+            writer.WriteString( ToPDeviceID );
+            writer.WriteEndElement();
+            writer.WriteStartElement("Passkey");
+            writer.WriteString( Passkey );
+            writer.WriteEndElement();
+            writer.WriteStartElement("FromName");
+            writer.WriteString( FromName );
+            writer.WriteEndElement();
 
-            e.WriteEndElement();
-            e.WriteEndDocument();
-            e.Flush();
+            writer.WriteEndElement();
+            writer.WriteEndDocument();
+            writer.Flush();
 
             return eStream;
         }
@@ -170,70 +170,70 @@ namespace Synetra
             settings.Encoding = new System.Text.UTF8Encoding(false);
 
             MemoryStream eStream = new MemoryStream();
-            System.Xml.XmlWriter e = System.Xml.XmlWriter.Create(eStream, settings);
+            System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(eStream, settings);
 
-            e.WriteStartDocument();
-            e.WriteStartElement("MDMessage");
-            e.WriteStartAttribute("MessageType");
-            e.WriteString("ReqUpdateContact");
-            e.WriteEndAttribute();
-            e.WriteStartAttribute("ID");
-            e.WriteString("1234");
-            e.WriteEndAttribute();
+            writer.WriteStartDocument();
+            writer.WriteStartElement("MDMessage");
+            writer.WriteStartAttribute("MessageType");
+            writer.WriteString("ReqUpdateContact");
+            writer.WriteEndAttribute();
+            writer.WriteStartAttribute("ID");
+            writer.WriteString("1234");
+            writer.WriteEndAttribute();
 
-            e.WriteStartElement("Contact");          
+            writer.WriteStartElement("Contact");          
             // XmlWriter needs attributes before any child content. Moving these after FirstName
             // would throw InvalidOperationException.
-            e.WriteStartAttribute("md5");
-            e.WriteString(newContact.md5);
-            e.WriteEndAttribute();
-            e.WriteStartAttribute("RecordID");
+            writer.WriteStartAttribute("md5");
+            writer.WriteString(newContact.md5);
+            writer.WriteEndAttribute();
+            writer.WriteStartAttribute("RecordID");
             // WriteValue converts RecordID using XML rules rather than the current culture.
-            e.WriteValue(newContact.RecordID);
-            e.WriteEndAttribute();
+            writer.WriteValue(newContact.RecordID);
+            writer.WriteEndAttribute();
             
-            e.WriteStartElement("FirstName");
-            e.WriteString(newContact.FirstName);
-            e.WriteEndElement();
-            e.WriteStartElement("LastName");
-            e.WriteString(newContact.LastName);
-            e.WriteEndElement();
-            e.WriteStartElement("Organization");
-            e.WriteString(newContact.Organization);
-            e.WriteEndElement();
+            writer.WriteStartElement("FirstName");
+            writer.WriteString(newContact.FirstName);
+            writer.WriteEndElement();
+            writer.WriteStartElement("LastName");
+            writer.WriteString(newContact.LastName);
+            writer.WriteEndElement();
+            writer.WriteStartElement("Organization");
+            writer.WriteString(newContact.Organization);
+            writer.WriteEndElement();
 
             // Each number gets label and localLabel attributes ahead of its text. An empty list
             // writes no PhoneNumber elements.
             foreach (var phNum in newContact.PhoneNumbers)
             {
-                e.WriteStartElement("PhoneNumber");
-                e.WriteStartAttribute("label");
-                e.WriteString(phNum.Label);
-                e.WriteEndAttribute();
-                e.WriteStartAttribute("localLabel");
-                e.WriteString(phNum.localLabel);
-                e.WriteEndAttribute();
-                e.WriteString(phNum.Number);
-                e.WriteEndElement();
+                writer.WriteStartElement("PhoneNumber");
+                writer.WriteStartAttribute("label");
+                writer.WriteString(phNum.Label);
+                writer.WriteEndAttribute();
+                writer.WriteStartAttribute("localLabel");
+                writer.WriteString(phNum.localLabel);
+                writer.WriteEndAttribute();
+                writer.WriteString(phNum.Number);
+                writer.WriteEndElement();
             }
 
             foreach (var email in newContact.EmailAddresses)
             {
-                e.WriteStartElement("EmailAddress");
-                e.WriteStartAttribute("label");
-                e.WriteString(email.Label);
-                e.WriteEndAttribute();
-                e.WriteStartAttribute("localLabel");
-                e.WriteString(email.localLabel);
-                e.WriteEndAttribute();
-                e.WriteString(email.EmailAddress);
-                e.WriteEndElement();
+                writer.WriteStartElement("EmailAddress");
+                writer.WriteStartAttribute("label");
+                writer.WriteString(email.Label);
+                writer.WriteEndAttribute();
+                writer.WriteStartAttribute("localLabel");
+                writer.WriteString(email.localLabel);
+                writer.WriteEndAttribute();
+                writer.WriteString(email.EmailAddress);
+                writer.WriteEndElement();
             }
 
-            e.WriteEndElement(); // end contact
-            e.WriteEndElement();
-            e.WriteEndDocument();
-            e.Flush();
+            writer.WriteEndElement(); // end contact
+            writer.WriteEndElement();
+            writer.WriteEndDocument();
+            writer.Flush();
 
             return eStream;
         }
@@ -276,60 +276,60 @@ namespace Synetra
             settings.Encoding = new System.Text.UTF8Encoding(false);
 
             MemoryStream eStream = new MemoryStream();
-            System.Xml.XmlWriter e = System.Xml.XmlWriter.Create(eStream, settings);
+            System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(eStream, settings);
 
-            e.WriteStartDocument();
-            e.WriteStartElement("MDMessage");
-            e.WriteStartAttribute("MessageType");
-            e.WriteString("ReqAddContact");
-            e.WriteEndAttribute();
-            e.WriteStartAttribute("ID");
-            e.WriteString("1234");
-            e.WriteEndAttribute();
+            writer.WriteStartDocument();
+            writer.WriteStartElement("MDMessage");
+            writer.WriteStartAttribute("MessageType");
+            writer.WriteString("ReqAddContact");
+            writer.WriteEndAttribute();
+            writer.WriteStartAttribute("ID");
+            writer.WriteString("1234");
+            writer.WriteEndAttribute();
 
-            e.WriteStartElement("Contact");
+            writer.WriteStartElement("Contact");
 
-            e.WriteStartElement("FirstName");
-            e.WriteString(newContact.FirstName);
-            e.WriteEndElement();
-            e.WriteStartElement("LastName");
-            e.WriteString(newContact.LastName);
-            e.WriteEndElement();
-            e.WriteStartElement("Organization");
-            e.WriteString(newContact.Organization);
-            e.WriteEndElement();
+            writer.WriteStartElement("FirstName");
+            writer.WriteString(newContact.FirstName);
+            writer.WriteEndElement();
+            writer.WriteStartElement("LastName");
+            writer.WriteString(newContact.LastName);
+            writer.WriteEndElement();
+            writer.WriteStartElement("Organization");
+            writer.WriteString(newContact.Organization);
+            writer.WriteEndElement();
 
             // Same PhoneNumber and EmailAddress layout as drUpdateContact writes.
             foreach (var phNum in newContact.PhoneNumbers)
             {
-                e.WriteStartElement("PhoneNumber");
-                e.WriteStartAttribute("label");
-                e.WriteString(phNum.Label);
-                e.WriteEndAttribute();
-                e.WriteStartAttribute("localLabel");
-                e.WriteString(phNum.localLabel);
-                e.WriteEndAttribute();
-                e.WriteString(phNum.Number);
-                e.WriteEndElement();
+                writer.WriteStartElement("PhoneNumber");
+                writer.WriteStartAttribute("label");
+                writer.WriteString(phNum.Label);
+                writer.WriteEndAttribute();
+                writer.WriteStartAttribute("localLabel");
+                writer.WriteString(phNum.localLabel);
+                writer.WriteEndAttribute();
+                writer.WriteString(phNum.Number);
+                writer.WriteEndElement();
             }
 
             foreach (var email in newContact.EmailAddresses)
             {
-                e.WriteStartElement("EmailAddress");
-                e.WriteStartAttribute("label");
-                e.WriteString(email.Label);
-                e.WriteEndAttribute();
-                e.WriteStartAttribute("localLabel");
-                e.WriteString(email.localLabel);
-                e.WriteEndAttribute();
-                e.WriteString(email.EmailAddress);
-                e.WriteEndElement();
+                writer.WriteStartElement("EmailAddress");
+                writer.WriteStartAttribute("label");
+                writer.WriteString(email.Label);
+                writer.WriteEndAttribute();
+                writer.WriteStartAttribute("localLabel");
+                writer.WriteString(email.localLabel);
+                writer.WriteEndAttribute();
+                writer.WriteString(email.EmailAddress);
+                writer.WriteEndElement();
             }
 
-            e.WriteEndElement(); // end contact
-            e.WriteEndElement();
-            e.WriteEndDocument();
-            e.Flush();
+            writer.WriteEndElement(); // end contact
+            writer.WriteEndElement();
+            writer.WriteEndDocument();
+            writer.Flush();
 
             return eStream;
         }
@@ -372,45 +372,45 @@ namespace Synetra
             settings.Encoding = new System.Text.UTF8Encoding(false);
 
             MemoryStream eStream = new MemoryStream();
-            System.Xml.XmlWriter e = System.Xml.XmlWriter.Create(eStream, settings);
+            System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(eStream, settings);
 
-            e.WriteStartDocument();
-            e.WriteStartElement("MDMessage");
-            e.WriteStartAttribute("MessageType");
-            e.WriteString("ReqDeleteContact");
-            e.WriteEndAttribute();
-            e.WriteStartAttribute("ID");
-            e.WriteString("1234");
-            e.WriteEndAttribute();
+            writer.WriteStartDocument();
+            writer.WriteStartElement("MDMessage");
+            writer.WriteStartAttribute("MessageType");
+            writer.WriteString("ReqDeleteContact");
+            writer.WriteEndAttribute();
+            writer.WriteStartAttribute("ID");
+            writer.WriteString("1234");
+            writer.WriteEndAttribute();
 
             // Each Contact carries md5, RecordID and the three name fields only. Phone numbers and
             // e-mail addresses are not sent.
             foreach (var contact in Contacts) 
             {
-                e.WriteStartElement("Contact");
-                e.WriteStartAttribute("md5");
-                e.WriteString(contact.md5);
-                e.WriteEndAttribute();
-                e.WriteStartAttribute("RecordID");
-                e.WriteValue(contact.RecordID);
-                e.WriteEndAttribute();
-                e.WriteStartElement("FirstName");
-                e.WriteString(contact.FirstName);
-                e.WriteEndElement();
-                e.WriteStartElement("LastName");
-                e.WriteString(contact.LastName);
-                e.WriteEndElement();
-                e.WriteStartElement("Organization");
-                e.WriteString(contact.Organization);
-                e.WriteEndElement();
+                writer.WriteStartElement("Contact");
+                writer.WriteStartAttribute("md5");
+                writer.WriteString(contact.md5);
+                writer.WriteEndAttribute();
+                writer.WriteStartAttribute("RecordID");
+                writer.WriteValue(contact.RecordID);
+                writer.WriteEndAttribute();
+                writer.WriteStartElement("FirstName");
+                writer.WriteString(contact.FirstName);
+                writer.WriteEndElement();
+                writer.WriteStartElement("LastName");
+                writer.WriteString(contact.LastName);
+                writer.WriteEndElement();
+                writer.WriteStartElement("Organization");
+                writer.WriteString(contact.Organization);
+                writer.WriteEndElement();
                 // Closes this Contact, so the next one starts as a sibling.
-                e.WriteEndElement();
+                writer.WriteEndElement();
               
             }
 
-            e.WriteEndElement();
-            e.WriteEndDocument();
-            e.Flush();
+            writer.WriteEndElement();
+            writer.WriteEndDocument();
+            writer.Flush();
 
             return eStream;
         }

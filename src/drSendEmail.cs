@@ -73,53 +73,53 @@ namespace Synetra
             settings.Encoding = new System.Text.UTF8Encoding(false);
 
             MemoryStream eStream = new MemoryStream();
-            System.Xml.XmlWriter e = System.Xml.XmlWriter.Create(eStream, settings);
+            System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(eStream, settings);
 
-            e.WriteStartDocument();
-            e.WriteStartElement("MDMessage");
-            e.WriteStartAttribute("MessageType");
-            e.WriteString("ReqEmail");
-            e.WriteEndAttribute();
-            e.WriteStartAttribute("ID");
-            e.WriteString("1234");
-            e.WriteEndAttribute();
+            writer.WriteStartDocument();
+            writer.WriteStartElement("MDMessage");
+            writer.WriteStartAttribute("MessageType");
+            writer.WriteString("ReqEmail");
+            writer.WriteEndAttribute();
+            writer.WriteStartAttribute("ID");
+            writer.WriteString("1234");
+            writer.WriteEndAttribute();
 
             // Element order is EmailAddress, Cc, Bcc, Subject, Message. Each address becomes its
             // own element.
             foreach (cSMSRecipient recipient in Recipients)
             {
-                e.WriteStartElement("EmailAddress");
-                e.WriteString(recipient.Number);
-                e.WriteEndElement();
+                writer.WriteStartElement("EmailAddress");
+                writer.WriteString(recipient.Number);
+                writer.WriteEndElement();
             }
 
             foreach (cSMSRecipient recipient in Cc ?? new List<cSMSRecipient>())
             {
-                e.WriteStartElement("Cc");
-                e.WriteString(recipient.Number);
-                e.WriteEndElement();
+                writer.WriteStartElement("Cc");
+                writer.WriteString(recipient.Number);
+                writer.WriteEndElement();
             }
 
             foreach (cSMSRecipient recipient in Bcc ?? new List<cSMSRecipient>())
             {
-                e.WriteStartElement("Bcc");
-                e.WriteString(recipient.Number);
-                e.WriteEndElement();
+                writer.WriteStartElement("Bcc");
+                writer.WriteString(recipient.Number);
+                writer.WriteEndElement();
             }
 
-            e.WriteStartElement("Subject");
-            e.WriteString(Subject);
-            e.WriteEndElement();
+            writer.WriteStartElement("Subject");
+            writer.WriteString(Subject);
+            writer.WriteEndElement();
 
-            e.WriteStartElement("Message");
-            e.WriteString(Message);
-            e.WriteEndElement();
+            writer.WriteStartElement("Message");
+            writer.WriteString(Message);
+            writer.WriteEndElement();
 
-            e.WriteEndElement();
-            e.WriteEndDocument();
+            writer.WriteEndElement();
+            writer.WriteEndDocument();
 
             // Flush is needed before returning, and the stream is left positioned at its end.
-            e.Flush();
+            writer.Flush();
 
             return eStream;
         }

@@ -65,33 +65,33 @@ namespace Synetra
             settings.Encoding = new System.Text.UTF8Encoding(false);
 
             MemoryStream eStream = new MemoryStream();
-            System.Xml.XmlWriter e = System.Xml.XmlWriter.Create(eStream, settings);
+            System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(eStream, settings);
 
-            e.WriteStartDocument();
-            e.WriteStartElement("MDMessage");
-            e.WriteStartAttribute("MessageType");
-            e.WriteString("ReqSMS");
-            e.WriteEndAttribute();
-            e.WriteStartAttribute("ID");
-            e.WriteString("1234");
-            e.WriteEndAttribute();
+            writer.WriteStartDocument();
+            writer.WriteStartElement("MDMessage");
+            writer.WriteStartAttribute("MessageType");
+            writer.WriteString("ReqSMS");
+            writer.WriteEndAttribute();
+            writer.WriteStartAttribute("ID");
+            writer.WriteString("1234");
+            writer.WriteEndAttribute();
 
             // One PhoneNo element per recipient, in list order, always ahead of Message.
             foreach (cSMSRecipient recipient in SMSRecipients)
             {
-                e.WriteStartElement("PhoneNo");
-                e.WriteString(recipient.Number);
-                e.WriteEndElement();
+                writer.WriteStartElement("PhoneNo");
+                writer.WriteString(recipient.Number);
+                writer.WriteEndElement();
             }
 
-            e.WriteStartElement("Message");
-            e.WriteString(Message);
-            e.WriteEndElement();
+            writer.WriteStartElement("Message");
+            writer.WriteString(Message);
+            writer.WriteEndElement();
 
-            e.WriteEndElement();
-            e.WriteEndDocument();
+            writer.WriteEndElement();
+            writer.WriteEndDocument();
 
-            e.Flush();
+            writer.Flush();
 
             return eStream;
         }

@@ -44,16 +44,16 @@ namespace Synetra
             settings.Encoding = new System.Text.UTF8Encoding(false);
 
             MemoryStream eStream = new MemoryStream();
-            System.Xml.XmlWriter e = System.Xml.XmlWriter.Create(eStream, settings);
+            System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(eStream, settings);
 
-            e.WriteStartDocument();
-            e.WriteStartElement("MDMessage");
-            e.WriteStartAttribute("MessageType");
-            e.WriteString("ReqSetClipboard");
-            e.WriteEndAttribute();
-            e.WriteStartAttribute("ID");
-            e.WriteString("1234");
-            e.WriteEndAttribute();
+            writer.WriteStartDocument();
+            writer.WriteStartElement("MDMessage");
+            writer.WriteStartAttribute("MessageType");
+            writer.WriteString("ReqSetClipboard");
+            writer.WriteEndAttribute();
+            writer.WriteStartAttribute("ID");
+            writer.WriteString("1234");
+            writer.WriteEndAttribute();
 
             // Image and String are written independently. A clipboard holding neither yields an
             // MDMessage with only its attributes.
@@ -64,24 +64,24 @@ namespace Synetra
                 encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(clipboard.Image));
                 encoder.Save(ms);
 
-                e.WriteStartElement("Image");
-                e.WriteBase64(ms.ToArray(), 0, (int)ms.Length);
-                e.WriteEndElement();
+                writer.WriteStartElement("Image");
+                writer.WriteBase64(ms.ToArray(), 0, (int)ms.Length);
+                writer.WriteEndElement();
 
             }
 
             if (clipboard.String != null)
             {
-                e.WriteStartElement("String");
-                e.WriteString(clipboard.String);
-                e.WriteEndElement();
+                writer.WriteStartElement("String");
+                writer.WriteString(clipboard.String);
+                writer.WriteEndElement();
             }
 
-            e.WriteEndElement();
-            e.WriteEndDocument();
+            writer.WriteEndElement();
+            writer.WriteEndDocument();
             // Without Flush, buffered output may not reach eStream. The stream comes back
             // positioned at its end.
-            e.Flush();
+            writer.Flush();
 
             return eStream;
         }
