@@ -374,7 +374,6 @@ namespace Synetra
                 RegistryKey hfcl = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Classes\.hfcl", false);
                 RegistryKey hfsm = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Classes\.hfsm", false);
                 string appLocation = Process.GetCurrentProcess().MainModule.FileName;
-                RegistryKey hfappopen = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Classes\HappyFingers\Shell\Open\Command", false);
                 // Existing extension mappings are left alone; the open command and icon are
                 // rewritten on every start so they follow the current executable path.
                 if (hfcl == null)

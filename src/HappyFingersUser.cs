@@ -121,12 +121,12 @@ namespace Synetra
                 if (req.Success)
                 {
                     ResRemovePair Response = ((ReqRemovePair)req).Response;
-                    if (((ReqRemovePair)req).Response.success == 1)
+                    if (Response.success == 1)
                     {
                         (Application.Current as App).AppLogin();
                     }
                     else
-                        MessageBox.Show("failed to remove pair" + ((ReqRemovePair)req).Response.localmessage);
+                        MessageBox.Show("failed to remove pair" + Response.localmessage);
                 }
                 else
                 {
@@ -198,7 +198,7 @@ namespace Synetra
                     if (req.Success)
                     {
                         ResGetPair resp = ((ReqGetPair)req).Response;
-                        if (((ReqGetPair)req).Response.success == 1)
+                        if (resp.success == 1)
                         {
                             // A success reply without devices means no pairings, so the list is
                             // never left null.
@@ -209,7 +209,7 @@ namespace Synetra
                         }
                         else
                         {
-                            MessageBox.Show("failed to find pairs" + ((ReqGetPair)req).Response.localmessage);
+                            MessageBox.Show("failed to find pairs" + resp.localmessage);
                             loggedin = false;
                         }
                     }

@@ -256,7 +256,7 @@ namespace Synetra
             if (Keyboard.Modifiers == ModifierKeys.Alt)
             {
                 btnMenu.IsChecked = true;
-                if ((btnMenu.IsChecked == true) && (true == btnMenu.IsChecked))
+                if (btnMenu.IsChecked == true)
                 {
                     cmmain.PlacementTarget = btnMenu;
                     cmmain.IsOpen = false;
@@ -756,7 +756,7 @@ namespace Synetra
 
         private void btnMenu_Checked(object sender, RoutedEventArgs e)
         {
-            if ((btnMenu.IsChecked == true) && (true == btnMenu.IsChecked))
+            if (btnMenu.IsChecked == true)
             {
                 // When the menu was opened from the tray, the tray's own placement is kept;
                 // otherwise it is anchored under the menu button. The flag is reset so that the

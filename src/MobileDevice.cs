@@ -212,7 +212,7 @@ namespace Synetra
                     if (Request.resp.Image != null)
                         WindowHandler.winMain.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate()
                         {
-                            Clipboard.SetImage((BitmapSource)Request.resp.Image);
+                            Clipboard.SetImage(Request.resp.Image);
                         });
                 }
                 else

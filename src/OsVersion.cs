@@ -13,8 +13,7 @@ namespace Synetra
         private static int getOSArchitecture()
         {
             // Asks Windows itself, so a 64-bit process on 64-bit Windows counts as well as a 32-bit one.
-            bool is64 = Environment.Is64BitOperatingSystem;
-            if (is64)
+            if (Environment.Is64BitOperatingSystem)
             {
                 return 64;
             }
@@ -84,7 +83,7 @@ namespace Synetra
                         if (VS.Minor == 0)
                             verName = "2000";
                         else
-                            verName = "XP"; ;
+                            verName = "XP";
                         break;
                     case 6:
                         // Minor 0 is Vista, 1 is 7, 2 is 8 and 3 is 8.1.

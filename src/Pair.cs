@@ -285,7 +285,6 @@ namespace Synetra
                             if (ParentDR != null)
                                 ParentDR.UpdateStatus(Properties.Resources.ProcessingResponse, 70);
 
-                            processResponse(jsonResponse);
                             translateMessage(processResponse(jsonResponse));
                         }
                         catch (Exception e)

@@ -161,7 +161,7 @@ namespace Synetra
                     delegate()
                     {
                         WindowHandler.winPair.windowpage.NavigationService.Navigate(source);
-                        MessageBox.Show(String.Format(Synetra.Resources.PairWindowStrings.UnableToPair, ((ReqMobileDevice)req).Response.localmessage),Synetra.Resources.PairWindowStrings.UnableToPairTitle);
+                        MessageBox.Show(String.Format(Synetra.Resources.PairWindowStrings.UnableToPair, Response.localmessage),Synetra.Resources.PairWindowStrings.UnableToPairTitle);
                     }
                     ));
                 }

@@ -110,10 +110,7 @@ namespace Synetra
             drReq.type = this.Type;
             drReq.ParentDR = this;
             MemoryStream TempStream = GetXML();
-            byte[] xmlbytes = new byte[TempStream.Length];
-            xmlbytes = TempStream.ToArray();
-            string s = System.Text.Encoding.UTF8.GetString(xmlbytes);
-            drReq.data = s;
+            drReq.data = System.Text.Encoding.UTF8.GetString(TempStream.ToArray());
             drReq.RFinished = Req3GFinished;
             drReq.BeginSend();
             this.RelaySent = true;
@@ -514,10 +511,9 @@ namespace Synetra
             Path += @"\HappyFingers\";
             Path += "DRF-" + now.ToString("yyMMddHHmmss") + ".log";
             StreamWriter writer = new StreamWriter(Path);
-            Exception Ex = e;
             writer.WriteLine(parent.User.pdeviceid);
             writer.WriteLine(OSVersion.getFullOSInfo());
-            writer.WriteLine(Ex.Message + Ex.StackTrace);
+            writer.WriteLine(e.Message + e.StackTrace);
             writer.WriteLine(response);
             writer.Close();
             return Path;
@@ -678,23 +674,16 @@ namespace Synetra
             NetworkStream myNetworkStream = TcpLink.GetStream();
             string resp = "";//our response in a string
             int ChunkSize = 2000;
-            byte[] xmlbytes = new byte[TempStream.Length];
-            xmlbytes = TempStream.ToArray();
-            string s = System.Text.Encoding.UTF8.GetString(xmlbytes);
+            byte[] xmlbytes = TempStream.ToArray();
             
             byte[] bytes = new byte[4];
             
-            byte[] Send = new byte[ChunkSize];
-            byte[] Read = new byte[ChunkSize]; //Send and receive buffers
+            byte[] Read = new byte[ChunkSize]; //receive buffer
             
                       
             int Remaining;
             int ReadSize;
             int BytesRead;
-            for (int i = 0; i < Send.Length; i++)
-            {
-                Send[i] = 88; //ascii "X"
-            }
             if (Cancelled)
                 return;
             myNetworkStream.Write(BitConverter.GetBytes(xmlbytes.Length), 0, 4);

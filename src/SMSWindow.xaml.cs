@@ -106,7 +106,6 @@ namespace Synetra {
             Bcc = new List<cSMSRecipient>();
             InitializeComponent();
             lastPressed = btnAddRecipient;
-            InitializeComponent();
             btnSendSMS.IsEnabled = tbSMS.Text.Length != 0 && Recipients.Count != 0;
         }
 
@@ -155,9 +154,6 @@ namespace Synetra {
 
         private void tbSMS_TextChanged(object sender, TextChangedEventArgs e) {
             int currentChars = tbSMS.Text.Length;
-            // One part per started block of 160 characters, e.g. 320 characters gives 320 / 160 +
-            // 1 = 3.
-            int currentSMS = (currentChars / 160) + 1;
             lblChars.Content = String.Format(SMSWindowStrings.TotalChars+" {0}", currentChars);
             
             btnSendSMS.IsEnabled = currentChars != 0 && Recipients.Count != 0;
