@@ -586,7 +586,7 @@ namespace Synetra
                 ConnectionTimeout.Reset();
                 if (Cancelled)
                     return;
-                TcpLink.BeginConnect(parent.IP, 36888, TCPConnected, TcpLink);
+                TcpLink.BeginConnect(parent.IP, Constants.devicePort, TCPConnected, TcpLink);
                 ConnectionTimeout.WaitOne(5000, false);
                 if ((TcpLink == null) || Cancelled)
                 {
